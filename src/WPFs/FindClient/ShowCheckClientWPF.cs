@@ -1,0 +1,37 @@
+using System.Windows;
+using LormeDor.Plugins.Front.Ixvania.WPFs.FindClient.DTOs;
+using Resto.Front.Api;
+using LormeDor.Plugins.Front.Ixvania.WPFs.FindClient;
+using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.UI;
+using Application = System.Windows.Application;
+
+namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient
+{
+    /// <summary>
+    /// Shows the client search window and returns the client found by the last lookup.
+    /// </summary>
+    public class ShowCheckClientWPF
+    {
+        public static ClientInfo ClientInfo;
+
+        /// <summary>
+        /// Returns the static ClientInfo, which is not cleared before the dialog opens, so a failed
+        /// search returns the previous client, or null if no client was found before.
+        /// </summary>
+        public static ClientInfo ShowPopup((IOrder order, IViewManager vm) obj)
+        {
+            UiDispatcher.DispatcherCallback(() =>
+            {
+                new CheckClientWPF(obj) 
+                {  
+                    AllowsTransparency = true, 
+                    Owner = null,
+                    Topmost = true,
+                }.ShowDialog();
+            });
+            
+            return ClientInfo;
+        }
+    }
+}
