@@ -77,7 +77,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 
 				#region Подписка на работу плагина по считываню баркода
 
-				_subscriptions.Add(PluginContext.Notifications.OrderEditBarcodeScanned.Subscribe(CheckClientWPF.OnBarcodeScanned));
+				_subscriptions.Add(PluginContext.Notifications.OrderEditBarcodeScanned.Subscribe(arg => CheckClientWPF.OnBarcodeScanned(arg)));
 
 				#endregion
 

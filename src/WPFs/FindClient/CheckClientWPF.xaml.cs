@@ -2,8 +2,6 @@ using System;
 using System.Net.Http;
 using System.Windows;
 using LormeDor.Plugins.Front.Ixvania.WPFs.FindClient.DTOs;
-using LormeDor.Plugins.Front.Ixvania.WPFs.ValidationClient;
-using LormeDor.Plugins.Front.Ixvania.WPFs.PhoneNumber;
 using Resto.Front.Api;
 using Newtonsoft.Json;
 using LormeDor.Plugins.Front.Ixvania.Properties;

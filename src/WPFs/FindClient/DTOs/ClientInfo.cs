@@ -1,3 +1,4 @@
+using LormeDor.Plugins.Front.Ixvania.WPFs.InputLogPas.DTOs;
 using Newtonsoft.Json;
 
 namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient.DTOs

@@ -27,5 +27,14 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.InputLogPas.DTOs
 
         [JsonProperty("stuff_id")]
         public int StuffId { get; set; }
+
+        [JsonProperty("client_id")]
+        public string ClientId { get; set; }
+
+        [JsonProperty("bonus")]
+        public double Bonus { get; set; }
+
+        [JsonProperty("max_percent")]
+        public decimal MaxPercent { get; set; }
     }
 }

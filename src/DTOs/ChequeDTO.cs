@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+namespace LormeDor.Plugins.Front.Ixvania.DTOs
+{
+	/// <summary>
+	/// Contents of ChequeContent.json: the text lines printed before and after the QR code.
+	/// </summary>
+	public class ChequeDTO
+	{
+		public List<ChequeLine> ChequeLinesBefore { get; set; }
+
+		public List<ChequeLine> ChequeLineAfter { get; set; }
+	}
+
+	/// <summary>
+	/// FontSize is 0, 1 or 2.
+	/// </summary>
+	public class ChequeLine
+	{
+		public string Text { get; set; }
+
+		public int FontSize { get; set; }
+	}
+}
