@@ -87,6 +87,8 @@ namespace LormeDor.Plugins.Front.Ixvania
 				{
 					PluginContext.Operations.AddButtonToPluginsMenu(Resources.RestartWebSocketClient, StartWsHand);
 
+					PluginContext.Operations.AddButtonToPluginsMenu("SetInfo", SetInfo);
+
 					_subscriptions.Add(new CafeSessionsObserver());
 
 					StartWs();

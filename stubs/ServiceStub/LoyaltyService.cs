@@ -99,9 +99,11 @@ namespace ServiceStub
 			}
 			response.StatusCode = status;
 			response.ContentType = "application/json";
+			response.KeepAlive = false;
 			var bytes = Encoding.UTF8.GetBytes(reply);
 			response.ContentLength64 = bytes.Length;
 			response.OutputStream.Write(bytes, 0, bytes.Length);
+			response.Close();
 		}
 
 		private static string Message(string text) => new JObject { ["message"] = text }.ToString(Formatting.None);
