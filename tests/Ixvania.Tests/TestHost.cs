@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using LormeDor.Plugins.Front.Ixvania;
 using LormeDor.Plugins.Front.Ixvania.Properties;
 using LormeDor.Plugins.Front.Ixvania.SendingRequests.DTOs;
@@ -74,5 +77,34 @@ namespace Ixvania.Tests
 		}
 
 		public static ServiceStub.Client Client(string id) => Service.Data.Clients.Find(c => c.ClientId == id);
+
+		/// <summary>
+		/// A new hall order on table 1 with the given number of the first product (350 each).
+		/// </summary>
+		public static Order HallOrder(Pos pos, int portions)
+		{
+			var order = new Order();
+			order.Tables.Add(pos.Sections[0].Tables[0]);
+			order.Items.Add(new OrderItem { Product = pos.Products[0], Price = 350, Amount = portions });
+			return pos.AddOrder(order);
+		}
+
+		/// <summary>
+		/// The requests the service got since the given count, waiting up to 10 s for one that starts so.
+		/// </summary>
+		public static List<string> ReceivedSince(int count, string awaited)
+		{
+			for (var i = 0; i < 100; i++)
+			{
+				lock (Service.Received)
+				{
+					var since = Service.Received.Skip(count).ToList();
+					if (since.Any(r => r.StartsWith(awaited)))
+						return since;
+				}
+				Thread.Sleep(100);
+			}
+			throw new TimeoutException(awaited);
+		}
 	}
 }
