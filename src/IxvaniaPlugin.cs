@@ -191,8 +191,8 @@ namespace LormeDor.Plugins.Front.Ixvania
 			if (Properties.AppSettings.Default.EnebleWS)
 			{
 				// Only touched when the websocket was enabled, because _webSocket stays null
-				// otherwise.
-				_webSocket.Disconnect();
+				// otherwise; it is null here too when the start disposes before StartWs.
+				_webSocket?.Disconnect();
 			}
 			PluginContext.Log.Info("Ixvania Plugin stopped");
 		}

@@ -38,12 +38,13 @@ namespace Ixvania.Tests
 		[Fact]
 		public void EmptyUrlGivesWrongAdressError()
 		{
-			var pos = TestHost.NewPos();
+			var pos = TestHost.NewPos(webSocket: true);
 			AppSettings.Default.Url = "";
 
 			new IxvaniaPlugin().Dispose();
 
 			Assert.Contains("error: " + Resources.WrongAdress, pos.Messages);
+			Assert.Contains(pos.Buttons, b => b.Caption == Resources.IxvaniaAuthorization);
 		}
 
 		[Fact]
