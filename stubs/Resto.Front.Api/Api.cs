@@ -41,17 +41,10 @@ namespace Resto.Front.Api
 		public string GetDataStorageDirectoryPath() => DataStorageDirectoryPath;
 	}
 
-	/// <summary>The host's log: kept in Lines and written to the console.</summary>
+	/// <summary>The host's log, written to the console.</summary>
 	public class Log
 	{
-		public readonly List<string> Lines = new List<string>();
-
-		private void Write(string level, string text)
-		{
-			lock (Lines)
-				Lines.Add(level + ": " + text);
-			Console.WriteLine("[log " + level + "] " + text);
-		}
+		private static void Write(string level, string text) => Console.WriteLine("[log " + level + "] " + text);
 
 		public void Info(string text) => Write("INFO", text);
 		public void Warn(string text) => Write("WARN", text);
@@ -73,8 +66,10 @@ namespace Resto.Front.Api
 
 		public List<TResult> Invoke(TArg arg)
 		{
+			List<Func<TArg, TResult>> handlers;
 			lock (_handlers)
-				return _handlers.ToList().Select(h => h(arg)).ToList();
+				handlers = _handlers.ToList();
+			return handlers.Select(h => h(arg)).ToList();
 		}
 	}
 
