@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using JsonRpc;
 using LormeDor.Plugins.Front.Ixvania;
+using LormeDor.Plugins.Front.Ixvania.Properties;
 using Newtonsoft.Json.Linq;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
@@ -63,6 +64,22 @@ namespace Ixvania.Tests
 				var error = JObject.Parse(JsonRpcProcessor.Process("{\"jsonrpc\":\"2.0\",\"method\":\"Refund\",\"params\":{},\"id\":7}"));
 				Assert.Equal(-32601, (int)error["error"]["code"]);
 				Assert.Equal(7, (int)error["id"]);
+			}
+		}
+
+		[Fact]
+		public void RestartButtonOpensANewSocketThatAnswersTheService()
+		{
+			var pos = TestHost.NewPos(webSocket: true);
+			using (new IxvaniaPlugin())
+			{
+				var before = WebSocketClient.GetInstance();
+				pos.Buttons.Single(b => b.Caption == Resources.RestartWebSocketClient).Handler((new ConsoleViewManager(), pos.Printer));
+
+				var reply = TestHost.Service.Call("Refund", new JObject(), TimeSpan.FromSeconds(10));
+				Assert.NotNull(reply);
+				Assert.Equal(-32601, (int)reply["error"]["code"]);
+				Assert.NotSame(before, WebSocketClient.GetInstance());
 			}
 		}
 
