@@ -10,6 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WebSocketSharp;
@@ -257,9 +258,14 @@ namespace ServiceStub
 			try
 			{
 				var request = new JObject { ["jsonrpc"] = "2.0", ["method"] = method, ["params"] = parameters, ["id"] = id }.ToString(Formatting.None);
+				// A plug-in's session is taken a moment after its handshake; sent before that, the request reaches no one.
+				var sessions = _server.WebSocketServices[_socketPath].Sessions;
+				var until = DateTime.Now + timeout;
+				while (!sessions.ActiveIDs.Any() && DateTime.Now < until)
+					Thread.Sleep(50);
 				Console.WriteLine("[service] WS send " + request);
-				_server.WebSocketServices[_socketPath].Sessions.Broadcast(request);
-				return replies.TryTake(out var reply, timeout) ? reply : null;
+				sessions.Broadcast(request);
+				return replies.TryTake(out var reply, until > DateTime.Now ? until - DateTime.Now : TimeSpan.Zero) ? reply : null;
 			}
 			finally
 			{

@@ -20,19 +20,6 @@ namespace Ixvania.Tests
 			$"{{\"jsonrpc\":\"2.0\",\"method\":\"PayOrder\",\"params\":[\"{order}\",[{{\"guid\":\"{Card}\",\"kind\":\"Card\",\"sum\":770}}],"
 			+ $"[{{\"surchargesTypeId\":\"{surchargeType}\",\"sum\":70}}]],\"id\":1}}";
 
-		/// <summary>
-		/// The service's request over the socket; null when no reply came in 10 s. The stand-in's server
-		/// takes a new session a moment after the handshake, and a request sent before that reaches
-		/// no one, so it is sent again each second.
-		/// </summary>
-		private static JObject Call(string method, JToken parameters)
-		{
-			JObject reply = null;
-			for (var i = 0; i < 10 && reply == null; i++)
-				reply = TestHost.Service.Call(method, parameters, TimeSpan.FromSeconds(1));
-			return reply;
-		}
-
 		[Fact]
 		public void ServicePaysAnOrderWithABillOverTheSocket()
 		{
@@ -44,7 +31,7 @@ namespace Ixvania.Tests
 				order.Discounts.Add(new DiscountItem { DiscountType = pos.DiscountTypes[0], Sum = 35 });
 				pos.SetStatus(order, OrderStatus.Bill);
 
-				var reply = Call("PayOrder", JObject.Parse(PayOrder(order.Id, Service))["params"]);
+				var reply = TestHost.Service.Call("PayOrder", JObject.Parse(PayOrder(order.Id, Service))["params"], TimeSpan.FromSeconds(20));
 
 				Assert.True((bool)reply["result"]);
 				Assert.Equal(OrderStatus.Closed, order.Status);
@@ -89,7 +76,7 @@ namespace Ixvania.Tests
 				var before = WebSocketClient.GetInstance();
 				pos.Buttons.Single(b => b.Caption == Resources.RestartWebSocketClient).Handler((new ConsoleViewManager(), pos.Printer));
 
-				var reply = Call("Refund", new JObject());
+				var reply = TestHost.Service.Call("Refund", new JObject(), TimeSpan.FromSeconds(10));
 				Assert.NotNull(reply);
 				Assert.Equal(-32601, (int)reply["error"]["code"]);
 				Assert.NotSame(before, WebSocketClient.GetInstance());
