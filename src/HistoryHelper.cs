@@ -1,6 +1,7 @@
 using LormeDor.Plugins.Front.Ixvania.DTOs;
 using LormeDor.Plugins.Front.Ixvania.WPFs.ViewOrderHistory.DTOs;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Print;
 using System;
@@ -178,11 +179,11 @@ namespace LormeDor.Plugins.Front.Ixvania
 				{
 					var discountsGuids = new List<Guid>();
 			
-					// A single GUID serializes to under 25 characters, while a JSON array of GUIDs
-					// is longer. This length is what tells the two forms apart.
-					if (orderInfo.OrderDiscounts.ToString().Length < 25)
+					// The report gives one discount type as a single GUID string, several as a JSON
+					// array of GUIDs.
+					if (orderInfo.OrderDiscounts.Type == JTokenType.String)
 					{
-						discountsGuids.Add(JsonConvert.DeserializeObject<Guid>(orderInfo.OrderDiscounts.ToString()));
+						discountsGuids.Add(Guid.Parse(orderInfo.OrderDiscounts.ToString()));
 					}
 					else
 					{

@@ -74,7 +74,7 @@ namespace LormeDor.Plugins.Front.Ixvania.DTOs
 		public decimal VATSum { get; set; }
 
 		/// <summary>
-		/// Kept as the report sends it: null, or a list of discount type ids.
+		/// Kept as the report sends it: null, one discount type id, or a list of them.
 		/// </summary>
 		[JsonProperty("OrderDiscount.Type.IDs")]
 		public JToken OrderDiscounts { get; set; }

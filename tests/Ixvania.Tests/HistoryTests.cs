@@ -37,6 +37,10 @@ namespace Ixvania.Tests
 			Assert.Contains("<pair left=\"Кассир: Анна Кассир\" right=\"Заказ 501\" /><left>клиент: </left><left>+79990000001</left><left>Иван</left><left>Адрес: ул. Липовая, 5</left>", bill);
 			Assert.Contains("<line /><pair left=\"Борщ\" right=\"2   350\" /><pair left=\"Сметана\" right=\"1   40\" /><line />", bill);
 			Assert.Contains("<pair left=\"ВЕСЬ КОШЕЛЕК:\" right=\"700.0\" /><left>СКИДКА: Скидка гостя</left><pair left=\"Cумма заказа: \" right=\"630.0\" />", bill);
+
+			// The report gives an order's only discount type as one id, not a list.
+			bill = Assert.Single(PressHistory(new ConsoleViewManager(), "+79990000002\n1\n"));
+			Assert.Contains("<left>СКИДКА: Скидка гостя</left>", bill);
 		}
 
 		[Fact]
