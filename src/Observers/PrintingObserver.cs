@@ -161,7 +161,7 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
             {
                 using (StreamWriter writer = new StreamWriter(path, false))
                 {
-                    // The "&#xA;" entries are lines meant to print as blank spacers.
+                    // The "\n" entries are lines meant to print as blank spacers.
                     writer.WriteLine(
         "{\"ChequeLinesBefore\":[" +
         "{\"Text\":\"Оплатить счёт\",\"FontSize\":2}, " +
@@ -170,9 +170,9 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
         "{\"Text\":\"Чтобы начислить или списать баллы, \",\"FontSize\":0}, " +
         "{\"Text\":\"оплатить счёт в один клик и оставить\",\"FontSize\":0}, " +
         "{\"Text\":\"чаевые - наведите камеру на QR код\",\"FontSize\":0}," +
-        "{\"Text\":\"&#xA;\",\"FontSize\":0}, " +
+        "{\"Text\":\"\\n\",\"FontSize\":0}, " +
         "{\"Text\":\"Scan QR code to pay or leave a tip\",\"FontSize\":0}, " +
-        " {\"Text\":\"&#xA;\",\"FontSize\":0}],\"ChequeLineAfter\":[{\"Text\":\"&#xA;\",\"FontSize\":0} , {\"Text\":\"Powered by IXVANIA.example\",\"FontSize\":1}]}");
+        " {\"Text\":\"\\n\",\"FontSize\":0}],\"ChequeLineAfter\":[{\"Text\":\"\\n\",\"FontSize\":0} , {\"Text\":\"Powered by IXVANIA.example\",\"FontSize\":1}]}");
                 }
             }
             else

@@ -56,8 +56,9 @@ namespace Ixvania.Tests
 			var order = Guid.NewGuid();
 			using (new IxvaniaPlugin())
 			{
-				var first = PluginContext.Notifications.BillChequePrinting.Invoke(order).Single().AfterFooter.Elements().First();
-				Assert.Equal("<center><f2>Оплатить счёт</f2></center>", first.ToString(SaveOptions.DisableFormatting));
+				var lines = PluginContext.Notifications.BillChequePrinting.Invoke(order).Single().AfterFooter.Elements().ToList();
+				Assert.Equal("<center><f2>Оплатить счёт</f2></center>", lines[0].ToString(SaveOptions.DisableFormatting));
+				Assert.Equal("\n", lines[6].Value);
 
 				File.WriteAllText(path, "{\"ChequeLinesBefore\":[{\"Text\":\"Оплата\",\"FontSize\":1},{\"Text\":\"big\",\"FontSize\":3}],"
 					+ "\"ChequeLineAfter\":[{\"Text\":\"Спасибо\",\"FontSize\":0}]}");
