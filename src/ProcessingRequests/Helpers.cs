@@ -140,18 +140,16 @@ namespace LormeDor.Plugins.Front.Ixvania.ProcessingRequests
                 order = PluginContext.Operations.GetOrderById(reserveId);
                 PluginContext.Operations.PayOrder(credentials, order, null);
                 
-                // Takes the first table, so an order with no table throws here, after the order
-                // has already been paid.
-                PluginContext.Operations.AddNotificationMessage($"{Properties.Resources.Table} №{response.Tables[0].Number} {Properties.Resources.TablePayed}.", "Ixvania");
+                // Names the first table; an order with no table is named without a number.
+                PluginContext.Operations.AddNotificationMessage($"{Properties.Resources.Table} №{response.Tables.FirstOrDefault()?.Number} {Properties.Resources.TablePayed}.", "Ixvania");
                 PluginContext.Log.Info("Дистанционная оплата проведенна успешно. ");
 
                 return true;
             }
             catch (Exception e)
             {
-                // This lookup can throw as well, for example when the order has no table, and
-                // would then escape the catch.
-                PluginContext.Operations.AddWarningMessage($"Стол №{PluginContext.Operations.TryGetOrderById(reserveId).Tables[0].Number} {Properties.Resources.TableNorPayed}", "Ixvania");
+                // An unknown order or one with no table is named without a number.
+                PluginContext.Operations.AddWarningMessage($"Стол №{PluginContext.Operations.TryGetOrderById(reserveId)?.Tables.FirstOrDefault()?.Number} {Properties.Resources.TableNorPayed}", "Ixvania");
                 PluginContext.Log.Error($"Error in AddPayOrder method {e}");
 
                 return false;

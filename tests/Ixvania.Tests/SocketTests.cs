@@ -58,12 +58,30 @@ namespace Ixvania.Tests
 				Assert.False((bool)JObject.Parse(JsonRpcProcessor.Process(PayOrder(locked.Id, Service)))["result"]);
 				Assert.False((bool)JObject.Parse(JsonRpcProcessor.Process(PayOrder(unknown.Id, Guid.NewGuid().ToString())))["result"]);
 				Assert.Equal("warning: Стол №1 не оплачен", pos.Messages.Last());
+				Assert.False((bool)JObject.Parse(JsonRpcProcessor.Process(PayOrder(Guid.NewGuid(), Service)))["result"]);
+				Assert.Equal("warning: Стол № не оплачен", pos.Messages.Last());
 				Assert.All(new[] { closed, locked, unknown }, o => Assert.Empty(o.Payments));
 				Assert.Equal(OrderStatus.New, unknown.Status);
 
 				var error = JObject.Parse(JsonRpcProcessor.Process("{\"jsonrpc\":\"2.0\",\"method\":\"Refund\",\"params\":{},\"id\":7}"));
 				Assert.Equal(-32601, (int)error["error"]["code"]);
 				Assert.Equal(7, (int)error["id"]);
+			}
+		}
+
+		[Fact]
+		public void OrderWithoutTableIsPaid()
+		{
+			var pos = TestHost.NewPos();
+			using (new IxvaniaPlugin())
+			{
+				var order = new Order();
+				order.Items.Add(new OrderItem { Product = pos.Products[0], Price = 350, Amount = 2 });
+				pos.AddOrder(order);
+
+				Assert.True((bool)JObject.Parse(JsonRpcProcessor.Process(PayOrder(order.Id, Service)))["result"]);
+				Assert.Equal(OrderStatus.Closed, order.Status);
+				Assert.Equal("notification: Стол № оплачен.", pos.Messages.Last());
 			}
 		}
 
