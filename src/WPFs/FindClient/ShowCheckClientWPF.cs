@@ -16,8 +16,8 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient
         public static ClientInfo ClientInfo;
 
         /// <summary>
-        /// Returns the static ClientInfo, which is not cleared before the dialog opens, so a failed
-        /// search returns the previous client, or null if no client was found before.
+        /// Returns the client that the window's lookup stored in the static ClientInfo, or null when
+        /// it found none; the field is cleared as it is read, so a later failed search gets null.
         /// </summary>
         public static ClientInfo ShowPopup((IOrder order, IViewManager vm) obj)
         {
@@ -31,7 +31,9 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient
                 }.ShowDialog();
             });
             
-            return ClientInfo;
+            var clientInfo = ClientInfo;
+            ClientInfo = null;
+            return clientInfo;
         }
     }
 }
