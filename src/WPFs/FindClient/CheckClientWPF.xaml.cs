@@ -134,11 +134,10 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient
                  PluginContext.Log.Info("Qr scanned: " + arg.qr);
                  if (_checkQr)
                  {
+                     // QR mode serves one scan: it is off again before the lookup.
+                     _checkQr = false;
                      return CheckSale(arg);
                  }
-                 // Reached only when the flag is already false, so QR mode stays on after a scan
-                 // is handled.
-                 _checkQr = false;
              }
              catch (Exception e)
              {
