@@ -154,26 +154,33 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
 
         private void DeliveryOrderCreated(EntityChangedEventArgs<IDeliveryOrder> obj)
         {
-            IDeliveryOrder order = obj.Entity;
-            // The phone is sent after an encoded plus sign, so the search uses the international
-            // form.
-            var response = HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=%2b" + order.Phone, null, "Get");
-            // DeliveryOrderChanged can fire more than once while the status is New; a client
-            // already stored is kept.
-            if (_bonusDelivery.ContainsKey(order.Id))
-                return;
+            try
+            {
+                IDeliveryOrder order = obj.Entity;
+                // The phone is sent after an encoded plus sign, so the search uses the international
+                // form.
+                var response = HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=%2b" + order.Phone, null, "Get");
+                // DeliveryOrderChanged can fire more than once while the status is New; a client
+                // already stored is kept.
+                if (_bonusDelivery.ContainsKey(order.Id))
+                    return;
 
-            if (response.IsSuccessStatusCode)
-            {
-                ClientInfo clientInfo = JsonConvert.DeserializeObject<ClientInfo>(response.Content.ReadAsStringAsync().Result);
-                _bonusDelivery.Add(order.Id, clientInfo);
-                PluginContext.Operations.AddNotificationMessage(Resources.ClientFinded, "Ixvania", null);
-                PluginContext.Log.Info("Клиент с номером телефона +" + order.Phone + " был успешно найден");
+                if (response.IsSuccessStatusCode)
+                {
+                    ClientInfo clientInfo = JsonConvert.DeserializeObject<ClientInfo>(response.Content.ReadAsStringAsync().Result);
+                    _bonusDelivery.Add(order.Id, clientInfo);
+                    PluginContext.Operations.AddNotificationMessage(Resources.ClientFinded, "Ixvania", null);
+                    PluginContext.Log.Info("Клиент с номером телефона +" + order.Phone + " был успешно найден");
+                }
+                else
+                {
+                    PluginContext.Operations.AddWarningMessage(Resources.ClientNotFound, "Ixvania", null);
+                    PluginContext.Log.Info(response.Content.ReadAsStringAsync().Result);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                PluginContext.Operations.AddWarningMessage(Resources.ClientNotFound, "Ixvania", null);
-                PluginContext.Log.Info(response.Content.ReadAsStringAsync().Result);
+                PluginContext.Log.Error("DeliveryObserver DeliveryOrderCreated ex", ex);
             }
         }
 

@@ -56,6 +56,18 @@ namespace Ixvania.Tests
 			client.Bonus = 80;
 			using (new IxvaniaPlugin())
 			{
+				// The service out of reach: the lookup fails, and later deliveries are still handled.
+				var url = AppSettings.Default.UrlForRequest;
+				AppSettings.Default.UrlForRequest = "http://127.0.0.1:1";
+				try
+				{
+					NewDelivery(pos, "79990000002", 1);
+				}
+				finally
+				{
+					AppSettings.Default.UrlForRequest = url;
+				}
+
 				var unknown = NewDelivery(pos, "70000000000", 1);
 				Assert.Equal("warning: " + Resources.ClientNotFound, pos.Messages.Last());
 				PluginContext.Notifications.NavigatingToPaymentScreen.OnNext((unknown, null, pos, null, null));
