@@ -38,7 +38,13 @@ namespace LormeDor.Plugins.Front.Ixvania
 				}
 				var request = new { RefreshToken = JsonConvert.DeserializeObject<Data>(fileData).RefreshToken };
 
-				var data = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<TokenDTO>(SendRequest("POST", "/auth/refresh", request, "Post").Content.ReadAsStringAsync().Result).Data);
+				var tokens = JsonConvert.DeserializeObject<TokenDTO>(SendRequest("POST", "/auth/refresh", request, "Post").Content.ReadAsStringAsync().Result).Data;
+				// An error reply has no data: the stored tokens are kept, and the next call tries again.
+				if (tokens == null)
+				{
+					return;
+				}
+				var data = JsonConvert.SerializeObject(tokens);
 
 				using (var file = new StreamWriter(_authPath, false))
 				{

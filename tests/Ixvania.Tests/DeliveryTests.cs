@@ -102,6 +102,12 @@ namespace Ixvania.Tests
 			Assert.StartsWith("GET /api/v1/clients/single", received[2]);
 			Assert.NotEqual(tokens, File.ReadAllText(path));
 			Assert.True(File.GetLastWriteTime(path) > DateTime.Now.AddMinutes(-1));
+
+			// A refresh token the service no longer knows: its error reply leaves the stored tokens.
+			File.WriteAllText(path, tokens);
+			File.SetLastWriteTime(path, DateTime.Now.AddMinutes(-61));
+			Assert.True(HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=5000100020003000", null, "Get").IsSuccessStatusCode);
+			Assert.Equal(tokens, File.ReadAllText(path));
 		}
 	}
 }
