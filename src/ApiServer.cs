@@ -138,19 +138,24 @@ namespace LormeDor.Plugins.Front.Ixvania
 					stream.Write(data, 0, data.Length);
 				}
 				PluginContext.Log.Info("request.GetResponse();");
-				var userResponse = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd();
+				string userResponse;
+				using (var response = request.GetResponse())
+				{
+					userResponse = new StreamReader(response.GetResponseStream()).ReadToEnd();
+				}
 				// Logs out so the key is released. The short 1 second timeout throws a
 				// WebException on a slow server, which the catch below also handles.
 				var requestLogauout = (HttpWebRequest)WebRequest.Create(_trnData.URL + $"/resto/api/logout?key={key}");
 				requestLogauout.Timeout = 1000;
-				requestLogauout.GetResponse();
+				requestLogauout.GetResponse().Close();
 				PluginContext.Log.Info("DeserializeObject (Olap)");
 				return JsonConvert.DeserializeObject<T>(userResponse);
 			}
 			catch (WebException ex)
 			{
 				PluginContext.Log.Error("WebException", ex);
-				((HttpWebRequest)WebRequest.Create(_trnData.URL + $"/resto/api/logout?key={key}")).GetResponse();
+				ex.Response?.Close();
+				((HttpWebRequest)WebRequest.Create(_trnData.URL + $"/resto/api/logout?key={key}")).GetResponse().Close();
 				// Rethrowing with "throw ex" resets the stack trace to this line.
 				throw ex;
 			}
@@ -168,13 +173,18 @@ namespace LormeDor.Plugins.Front.Ixvania
 				var request = (HttpWebRequest)WebRequest.Create(_trnData.URL + $"/resto/api/auth?login={_trnData.login}&pass={Sha1(_trnData.password)}");
 				request.Method = "GET";
 				request.Timeout = 10000;
-				var responseString = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd();
+				string responseString;
+				using (var response = request.GetResponse())
+				{
+					responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
+				}
 				PluginContext.Log.Info("Token received");
 				return responseString;
 			}
 			catch (WebException er)
 			{
 				PluginContext.Log.Error(string.Format("Error in GetKey logic {0}", er));
+				er.Response?.Close();
 				return null;
 			}
 		}

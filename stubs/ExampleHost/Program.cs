@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Xml.Linq;
 using LormeDor.Plugins.Front.Ixvania;
 using LormeDor.Plugins.Front.Ixvania.Properties;
@@ -50,10 +49,6 @@ namespace ExampleHost
 					AppSettings.Default[key] = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(ConfigurationManager.AppSettings[key]);
 			}
 			Console.WriteLine("Plug-in data folder: " + dataFolder);
-			// Mono keeps an HTTP connection busy until its response is disposed, where .NET Framework
-			// frees it once the response is read to the end; the report calls need more than the
-			// default two connections here.
-			ServicePointManager.DefaultConnectionLimit = 100;
 
 			var viewManager = new ConsoleViewManager();
 			var plugin = new IxvaniaPlugin();

@@ -31,8 +31,6 @@ namespace Ixvania.Tests
 		static TestHost()
 		{
 			Directory.CreateDirectory(DataFolder);
-			// As the example host: Mono frees an HTTP connection only when its response is disposed.
-			ServicePointManager.DefaultConnectionLimit = 100;
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			var port = ((IPEndPoint)listener.LocalEndpoint).Port;
