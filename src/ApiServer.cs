@@ -143,11 +143,18 @@ namespace LormeDor.Plugins.Front.Ixvania
 				{
 					userResponse = new StreamReader(response.GetResponseStream()).ReadToEnd();
 				}
-				// Logs out so the key is released. The short 1 second timeout throws a
-				// WebException on a slow server, which the catch below also handles.
+				// Logs out so the key is released. A logout that fails or passes the short 1 second
+				// timeout is only logged: the report is already received.
 				var requestLogauout = (HttpWebRequest)WebRequest.Create(_trnData.URL + $"/resto/api/logout?key={key}");
 				requestLogauout.Timeout = 1000;
-				requestLogauout.GetResponse().Close();
+				try
+				{
+					requestLogauout.GetResponse().Close();
+				}
+				catch (WebException logoutError)
+				{
+					PluginContext.Log.Error("Logout WebException", logoutError);
+				}
 				PluginContext.Log.Info("DeserializeObject (Olap)");
 				return JsonConvert.DeserializeObject<T>(userResponse);
 			}

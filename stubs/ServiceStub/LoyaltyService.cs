@@ -57,6 +57,9 @@ namespace ServiceStub
 
 		public ServiceData Data { get; }
 
+		/// <summary>How long a back office logout takes: a slow server.</summary>
+		public TimeSpan LogoutDelay { get; set; }
+
 		/// <summary>Every request as "METHOD path body", websocket texts as "WS text".</summary>
 		public List<string> Received { get; } = new List<string>();
 
@@ -209,6 +212,7 @@ namespace ServiceStub
 				return (401, "wrong key");
 			if (path == "/resto/api/logout")
 			{
+				Thread.Sleep(LogoutDelay);
 				_olapKeys.TryRemove(keyGiven, out _);
 				return (200, "");
 			}

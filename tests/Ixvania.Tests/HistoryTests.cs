@@ -16,10 +16,10 @@ namespace Ixvania.Tests
 		/// <summary>
 		/// Presses the history button and answers its dialogs; returns what was printed.
 		/// </summary>
-		private static List<string> PressHistory(ConsoleViewManager viewManager, string answers)
+		private static List<string> PressHistory(ConsoleViewManager viewManager, string answers, string backOffice = null)
 		{
 			File.WriteAllText(Path.Combine(TestHost.DataFolder, "TRNData.json"),
-				"{\"login\":\"olap\",\"password\":\"olap-secret\",\"URL\":\"" + AppSettings.Default.UrlForRequest + "\"}");
+				"{\"login\":\"olap\",\"password\":\"olap-secret\",\"URL\":\"" + (backOffice ?? AppSettings.Default.UrlForRequest) + "\"}");
 			var pos = TestHost.NewPos(history: true);
 			using (new IxvaniaPlugin())
 			{
@@ -41,6 +41,19 @@ namespace Ixvania.Tests
 			// The report gives an order's only discount type as one id, not a list.
 			bill = Assert.Single(PressHistory(new ConsoleViewManager(), "+79990000002\n1\n"));
 			Assert.Contains("<left>СКИДКА: Скидка гостя</left>", bill);
+
+			// A logout slower than its timeout leaves the report as received. It goes under another host
+			// name: Mono never frees the connection of a request that timed out, and the other tests keep
+			// the default two connections.
+			TestHost.Service.LogoutDelay = TimeSpan.FromSeconds(2);
+			try
+			{
+				Assert.Single(PressHistory(new ConsoleViewManager(), "+79990000002\n1\n", AppSettings.Default.UrlForRequest.Replace("127.0.0.1", "localhost")));
+			}
+			finally
+			{
+				TestHost.Service.LogoutDelay = TimeSpan.Zero;
+			}
 		}
 
 		[Fact]
