@@ -52,8 +52,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 
 				_subscriptions.Add(PluginContext.Operations.RegisterPaymentSystem(processor, false));
 
-				// Without a URL the plugin disposes its subscriptions but keeps running the setup
-				// below.
+				// Without a URL the plugin disposes its subscriptions and stops its setup here.
 				if (string.IsNullOrEmpty(Properties.AppSettings.Default.Url))
 				{
 					PluginContext.Operations.AddErrorMessage(Resources.WrongAdress, "Ixvania Plugin");
@@ -63,6 +62,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 				if (_needShutDown)
 				{
 					Dispose();
+					return;
 				}
 
 				#endregion

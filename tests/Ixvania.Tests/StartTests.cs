@@ -44,7 +44,7 @@ namespace Ixvania.Tests
 			new IxvaniaPlugin().Dispose();
 
 			Assert.Contains("error: " + Resources.WrongAdress, pos.Messages);
-			Assert.Contains(pos.Buttons, b => b.Caption == Resources.IxvaniaAuthorization);
+			Assert.DoesNotContain(pos.Buttons, b => b.Caption == Resources.IxvaniaAuthorization);
 		}
 
 		[Fact]
