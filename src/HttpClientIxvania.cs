@@ -38,7 +38,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 				}
 				var request = new { RefreshToken = JsonConvert.DeserializeObject<Data>(fileData).RefreshToken };
 
-				var tokens = JsonConvert.DeserializeObject<TokenDTO>(SendRequest("POST", "/auth/refresh", request, "Post").Content.ReadAsStringAsync().Result).Data;
+				var tokens = JsonConvert.DeserializeObject<TokenDTO>(SendRequest("POST", "/auth/refresh", request, IxvaniaConstans.PostRequest).Content.ReadAsStringAsync().Result).Data;
 				// An error reply has no data: the stored tokens are kept, and the next call tries again.
 				if (tokens == null)
 				{
@@ -73,7 +73,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 				// the log.
 				var isAuthRequest = uri != null && uri.StartsWith("/auth");
 
-				if (method != "Auth")
+				if (method != IxvaniaConstans.AuthRequest)
 				{
 					using (var fstream = File.OpenRead(_authPath))
 					{

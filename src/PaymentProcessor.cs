@@ -36,7 +36,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 				throw new PaymentActionCancelledException();
 			}
 
-			var response = HttpClientIxvania.SendRequest("POST", "/api/v1/transactions/", balance, "Post");
+			var response = HttpClientIxvania.SendRequest("POST", "/api/v1/transactions/", balance, IxvaniaConstans.PostRequest);
 			if (response == null || !response.IsSuccessStatusCode)
 			{
 				throw new PaymentActionFailedException(string.Format(Resources.ErrorPaymentPay, balance.PayedBonus,

@@ -88,7 +88,7 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
                         // PayedBonus 300.
                         balance.SumCheck = obj.Item1.ResultSum - paiment.Sum;
                         balance.PayedBonus = paiment.Sum;
-                        var response = HttpClientIxvania.SendRequest("POST", "/api/v1/transactions/", balance, "Post");
+                        var response = HttpClientIxvania.SendRequest("POST", "/api/v1/transactions/", balance, IxvaniaConstans.PostRequest);
                         PluginContext.Log.Info("Спсание - " + response.Content.ReadAsStringAsync().Result);
                     }
                     else
@@ -96,7 +96,7 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
                         balance.SumCheck = obj.Item1.ResultSum;
                         balance.PayedBonus = 0;
 
-                        var response = HttpClientIxvania.SendRequest("POST", "/api/v1/transactions/", balance, "Post");
+                        var response = HttpClientIxvania.SendRequest("POST", "/api/v1/transactions/", balance, IxvaniaConstans.PostRequest);
                         PluginContext.Log.Info("Накопление - " + response.Content.ReadAsStringAsync().Result);
                     }
                     // Removed after sending, so a later cheque for the same order is not reported
@@ -159,7 +159,7 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
                 IDeliveryOrder order = obj.Entity;
                 // The phone is sent after an encoded plus sign, so the search uses the international
                 // form.
-                var response = HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=%2b" + order.Phone, null, "Get");
+                var response = HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=%2b" + order.Phone, null, IxvaniaConstans.GetRequest);
                 // DeliveryOrderChanged can fire more than once while the status is New; a client
                 // already stored is kept.
                 if (_bonusDelivery.ContainsKey(order.Id))
@@ -193,7 +193,7 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
 
             DeliveryPayRequest deliveryPayRequest = new DeliveryPayRequest(AppSettings.Default.Key, order.Id, order.Phone);
 
-            HttpClientIxvania.SendRequest("POST", "/api/v1/ixvania/deliveryPay", deliveryPayRequest, "Post");
+            HttpClientIxvania.SendRequest("POST", "/api/v1/ixvania/deliveryPay", deliveryPayRequest, IxvaniaConstans.PostRequest);
         }
 
         public void Dispose()

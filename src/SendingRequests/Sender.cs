@@ -15,7 +15,7 @@ namespace LormeDor.Plugins.Front.Ixvania.SendingRequests
         {
             try
             {
-                var response = HttpClientIxvania.SendRequest("POST", "/api/v1/ixvania/" + what, read(), "Post");
+                var response = HttpClientIxvania.SendRequest("POST", "/api/v1/ixvania/" + what, read(), IxvaniaConstans.PostRequest);
                 if (response == null || !response.IsSuccessStatusCode)
                 {
                     PluginContext.Log.Error($"Не удалось отправить {what}");

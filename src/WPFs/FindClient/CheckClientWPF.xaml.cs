@@ -62,7 +62,7 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient
                         }))).PhoneNumber.Replace("+", string.Empty);
                 
                 // For example an input of +79990000000 is sent as search_value=%2b79990000000.
-                var responseMessage = HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=%2b" + readyString, null, "Get");
+                var responseMessage = HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=%2b" + readyString, null, IxvaniaConstans.GetRequest);
                 if (responseMessage.IsSuccessStatusCode)
                 {
                     var responseString = responseMessage.Content.ReadAsStringAsync().Result;
@@ -100,7 +100,7 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient
                         TabTitleNumericString = LormeDor.Plugins.Front.Ixvania.Properties.Resources.EnterCardNumber
                     }))).NumericString;
                 
-                var responseMessage = HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=" + readyString, null, "Get");
+                var responseMessage = HttpClientIxvania.SendRequest("GET", "/api/v1/clients/single?search_value=" + readyString, null, IxvaniaConstans.GetRequest);
         
                 if (responseMessage.IsSuccessStatusCode)
                 {
@@ -152,7 +152,7 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient
              // by the caller.
              var key = JsonConvert.DeserializeObject<KeyDTO>(arg.qr);
              
-             var responseMessage = HttpClientIxvania.SendRequest("POST", "/api/v1/transactions/processScan", key, "Post");
+             var responseMessage = HttpClientIxvania.SendRequest("POST", "/api/v1/transactions/processScan", key, IxvaniaConstans.PostRequest);
              if (responseMessage.IsSuccessStatusCode)
              {
                  var responseString = responseMessage.Content.ReadAsStringAsync().Result;

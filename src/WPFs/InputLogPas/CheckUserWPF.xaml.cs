@@ -56,7 +56,7 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.InputLogPas
                 };
         
                 // Login and password go as the request body of a POST to the staff login endpoint.
-                var responseMessage = HttpClientIxvania.SendRequest("POST", "/auth/login/stuff", userInfo, "Auth");
+                var responseMessage = HttpClientIxvania.SendRequest("POST", "/auth/login/stuff", userInfo, IxvaniaConstans.AuthRequest);
 
                 if (responseMessage.IsSuccessStatusCode)
                 {
