@@ -30,7 +30,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 			   && uri != "/auth/refresh")
 			{
 				string fileData;
-				using (var fstream = File.OpenRead(Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(), "authData.json")))
+				using (var fstream = File.OpenRead(_authPath))
 				{
 					var bytes = new byte[fstream.Length];
 					fstream.Read(bytes, 0, bytes.Length);
@@ -48,7 +48,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 
 				using (var file = new StreamWriter(_authPath, false))
 				{
-					file.WriteLine(@data);
+					file.WriteLine(data);
 				}
 
 				// Set explicitly so the 60 minute window starts from now.
