@@ -174,7 +174,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 				// Full amount before discounts, shown as paid sum plus discount sum. Example: 900
 				// paid plus 100 discount prints 1000.
 				cheque.Add(new XElement("pair", new XAttribute("left", $"{Resources.FullAmount}:"),
-				    new XAttribute("right", $"{Convert.ToDecimal(orderInfo.DishDiscountSumInt + orderInfo.DiscountSum)}")));
+				    new XAttribute("right", $"{orderInfo.DishDiscountSumInt + orderInfo.DiscountSum}")));
 				if(!string.IsNullOrEmpty(orderInfo.OrderDiscounts.ToString()))
 				{
 					var discountsGuids = new List<Guid>();

@@ -31,7 +31,7 @@ namespace LormeDor.Plugins.Front.Ixvania.ProcessingRequests
                 // Relies on the enum order, where every status from Closed onward counts as
                 // finished. Already finished is reported as success, so a repeated request does
                 // nothing.
-                if ( (int)response.Status >= (int)OrderStatus.Closed )
+                if ( response.Status >= OrderStatus.Closed )
                 {
                     PluginContext.Log.Info($"Заказ {response.Id} закрыт или удален.");
                     return true;

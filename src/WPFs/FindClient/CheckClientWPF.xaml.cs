@@ -141,7 +141,7 @@ namespace LormeDor.Plugins.Front.Ixvania.WPFs.FindClient
              }
              catch (Exception e)
              {
-                 PluginContext.Log.Error(string.Format("{0}", (object)e));
+                 PluginContext.Log.Error(string.Format("{0}", e));
              }
              return false;
          }
