@@ -28,7 +28,7 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
     public class DeliveryObserver : IDisposable
     {
         private readonly CompositeDisposable _subscriptions;
-        private IPaymentType _paybobonuses;
+        private IPaymentType _bonusPaymentType;
         /// <summary>
         /// Keyed by order id; an entry lives from order creation until BeforeDoCheque has sent its
         /// transaction.
@@ -49,9 +49,9 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
             }
 
             // Without a resolvable bonus payment type, none of the bonus handlers are subscribed.
-            _paybobonuses = PluginContext.Operations.TryGetPaymentTypeById(AppSettings.Default.DefaultPaymentTypeId);
+            _bonusPaymentType = PluginContext.Operations.TryGetPaymentTypeById(AppSettings.Default.DefaultPaymentTypeId);
 
-            if (_paybobonuses != null)
+            if (_bonusPaymentType != null)
             {
                 _subscriptions.Add(PluginContext.Notifications.DeliveryOrderChanged
                 .Where(e => e.Entity.Status == OrderStatus.New)
@@ -81,7 +81,7 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
                 if (_bonusDelivery.TryGetValue(obj.Item1.Id, out ClientInfo clientInfo))
                 {
                     var balance = new BalanceClientDTO() { ClientId = clientInfo.Data.ClientId, CrmId = "11", SumOrder = obj.Item1.ResultSum };
-                    var paiment = obj.Item1.Payments.FirstOrDefault(item => item.Type.Id == _paybobonuses.Id);
+                    var paiment = obj.Item1.Payments.FirstOrDefault(item => item.Type.Id == _bonusPaymentType.Id);
                     if (paiment != null)
                     {
                         // Example: ResultSum 1000 with a 300 bonus payment gives SumCheck 700 and
@@ -117,13 +117,12 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
                 // Skipped when a bonus payment is already present, so returning to the payment
                 // screen does not add a second one.
                 if (_bonusDelivery.TryGetValue(obj.Item1.Id, out ClientInfo clientInfo) &&
-                    !obj.Item1.Payments.Any(item => item.Type.Id == _paybobonuses.Id))
+                    !obj.Item1.Payments.Any(item => item.Type.Id == _bonusPaymentType.Id))
                 {
                     IOrder order = obj.Item1;
-                    decimal value = 100;
                     // Example: ResultSum 1000 and MaxPercent 30 give 300, capped below at the
                     // client's available Bonus.
-                    decimal bonusesToApply = order.ResultSum * (clientInfo.Data.MaxPercent / value);
+                    decimal bonusesToApply = order.ResultSum * (clientInfo.Data.MaxPercent / 100);
 
                     decimal bonusAvailable;
                     if (bonusesToApply > (decimal)clientInfo.Data.Bonus)
@@ -139,7 +138,7 @@ namespace LormeDor.Plugins.Front.Ixvania.Observers
                     if (bonusAvailable != 0)
                     {
                         IEditSession editSession = PluginContext.Operations.CreateEditSession();
-                        editSession.AddPaymentItem(bonusAvailable, null, _paybobonuses, order);
+                        editSession.AddPaymentItem(bonusAvailable, null, _bonusPaymentType, order);
                         PluginContext.Operations.SubmitChanges(
                             PluginContext.Operations.AuthenticateByPin("<USER_PIN>"),
                             editSession);
