@@ -145,11 +145,11 @@ namespace LormeDor.Plugins.Front.Ixvania
 				}
 				// Logs out so the key is released. A logout that fails or passes the short 1 second
 				// timeout is only logged: the report is already received.
-				var requestLogauout = (HttpWebRequest)WebRequest.Create(_trnData.URL + $"/resto/api/logout?key={key}");
-				requestLogauout.Timeout = 1000;
+				var logoutRequest = (HttpWebRequest)WebRequest.Create(_trnData.URL + $"/resto/api/logout?key={key}");
+				logoutRequest.Timeout = 1000;
 				try
 				{
-					requestLogauout.GetResponse().Close();
+					logoutRequest.GetResponse().Close();
 				}
 				catch (WebException logoutError)
 				{
