@@ -21,7 +21,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 		/// Row fields for the full-data report; each distinct combination becomes one row of the
 		/// response.
 		/// </summary>
-		private static readonly List<string> _secondRequestitemsGroupBy = new List<string>
+		private static readonly List<string> _fullDataGroupBy = new List<string>
 		{
 			"DishName",
 			"DishAmountInt",
@@ -45,7 +45,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 		/// <summary>
 		/// Fields summed across each row group of the full-data report.
 		/// </summary>
-		private static readonly List<string> _secondRequestitemsAgrigateBy = new List<string>
+		private static readonly List<string> _fullDataAggregateBy = new List<string>
 		{
 			"DishDiscountSumInt",
 			"VAT.Sum",
@@ -54,7 +54,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 		/// <summary>
 		/// Row fields for the preview report, one row per order and customer phone.
 		/// </summary>
-		private static readonly List<string> _firstRequestitemsGroupBy = new List<string>
+		private static readonly List<string> _previewGroupBy = new List<string>
 		{
 			"PrechequeTime",
 			"Delivery.IsDelivery",
@@ -63,7 +63,7 @@ namespace LormeDor.Plugins.Front.Ixvania
 			"Delivery.CustomerPhone"
 		};
 
-		private static readonly List<string> _firstRequestitemsAgrigateBy = new List<string>
+		private static readonly List<string> _previewAggregateBy = new List<string>
 		{
 			"DishDiscountSumInt"
 		};
@@ -93,13 +93,13 @@ namespace LormeDor.Plugins.Front.Ixvania
 				var aggregateBy = new List<string>();
 				if(type == TypeRequest.Preview)
 				{
-					groupBy = _firstRequestitemsGroupBy;
-					aggregateBy = _firstRequestitemsAgrigateBy;
+					groupBy = _previewGroupBy;
+					aggregateBy = _previewAggregateBy;
 				}
 				else if (type == TypeRequest.FullData)
 				{
-					groupBy = _secondRequestitemsGroupBy;
-					aggregateBy = _secondRequestitemsAgrigateBy;
+					groupBy = _fullDataGroupBy;
+					aggregateBy = _fullDataAggregateBy;
 				}
 				var olapRequest = new OLAPRequest
 				{
